@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.Classes;
+using Welririx.Core.Interfaces;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Controls.Navigators;
+using Welririx.UI.Web.Events;
+using Welririx.UI.Web.Utilities;
+using Welririx.UI.Web.Utilities.Menu;
+using Welririx.UI.Web.Forms;
+using Welririx.UI.Web.Business;
+using Welririx.Web.Services.ClientProxies.Hsgws;
+using Welririx.UI.Web.Services.ApplicationServer;
+using Welririx.UI.Web.Services.ApplicationServer.Request;
+using Welririx.UI.Web.Services.ApplicationServer.Response;
+using System.Web.UI.WebControls;
+using Welririx.UI.Web.Navigation;
+using Welririx.UI.Web.Services.Data;
+using Welririx.UI.Web.Styles.Themes;
+
+namespace Welririx.Billing
+{
+    public class SolmeLinRefundsReviewedFilterApplet : SolmeLinRefundsFilterBaseApplet
+    {
+        public static string RefundsReviewedPreferenceView = "RefundsReviewedPreferenceView";
+        public static string ApprovalAmtFrom = "MyWelririxRefundReviewedApprovalAmtFrom";
+        public static string ApprovalAmtTo = "MyWelririxRefundReviewedApprovalAmtTo";
+
+        public override string PreferenceView
+        {
+            get { return RefundsReviewedPreferenceView; }
+        }
+
+        protected override Result InitialLoad()
+        {
+            InitialLoadEditBox("ebApprovalAmtFrom", ApprovalAmtFrom);
+            InitialLoadEditBox("ebApprovalAmtTo", ApprovalAmtTo);
+            return base.InitialLoad();
+        }
+
+        protected override string PageUrl
+        {
+            get
+            {
+                return PagePath + "/SolmeLinRefundsReviewedFilterApplet.ascx";
+            }
+        }
+
+        public override Result OnValidate()
+        {
+            Result result = Result.Success;
+            decimal dFromAmount;
+            decimal dToAmount;
+
+
+            if (_tempPreferences != null && _tempPreferences.Count > 0)
+            {
+                dFromAmount = Converter.ConvertToDecimal(_tempPreferences[ApprovalAmtFrom]);
+                dToAmount = Converter.ConvertToDecimal(_tempPreferences[ApprovalAmtTo]);
+            }
+            else
+            {
+                //Adds in the validation for the 'From Amount' is smaller than the 'To Amount'
+                dFromAmount = Converter.ConvertToDecimal(GetControlValContaining("ebApprovalAmtFrom"));
+                dToAmount = Converter.ConvertToDecimal(GetControlValContaining("ebApprovalAmtTo"));
+            }
+
+            if (dFromAmount != NullDefault.DecimalDefault && dToAmount != NullDefault.DecimalDefault && dFromAmount >= dToAmount)
+            {
+                //Display error
+                return new Result(0, ResultSeverity.Validation, ServerApplication.Strings.LoadLocalString("InvalidRange", typeof(RefundApprovalReviewedListApplet)));
+            }
+            return result;
+        }
+
+        public override Result StorePreferences(Dictionary<string, object> prefs)
+        {
+            StorePreferenceForControl(prefs, "ebApprovalAmtFrom", ApprovalAmtFrom);
+            StorePreferenceForControl(prefs, "ebApprovalAmtTo", ApprovalAmtTo);
+            return base.StorePreferences(prefs);
+        }
+    }
+}
