@@ -8,25 +8,14 @@ using System.Web.UI.WebControls;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
-using Welririx.Core.Data.DB;
-using Welririx.Core.Data.Merge;
 using Welririx.Core.Data.Paging;
-using Welririx.Core.Transaction;
 using Welririx.Core.AccessControl;
-using Welririx.Core.Logging;
 using Welririx.Core.Prefs;
-using Welririx.Core.Security;
-using Welririx.Core.Security.Enumerations;
 using RefundApprovalNamespace = NSXRefundApproval.Server.Business.RefundApproval;
 using NSXRefundApproval.Server.Business.RefundApproval;
-using Welririx.Resources;
 using Welririx.UI.Web;
-using Welririx.UI.Web.Cache;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using Welririx.UI.Web.Session;
-using Welririx.UI.Web.SecureData;
-using Welririx.Web;
 
 namespace Welririx.Billing
 {

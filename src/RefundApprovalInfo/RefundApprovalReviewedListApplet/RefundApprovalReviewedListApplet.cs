@@ -7,8 +7,6 @@ using System.Web.UI.WebControls;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Prefs;
-using Welririx.Core.Locale;
-using Welririx.Core.ServerApplication;
 using Welririx.Core.AccessControl;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Events;
@@ -549,9 +547,9 @@ namespace Welririx.Billing
 						dtAppReject = approval.ApprovalDateTime;
 						sAppRejComm = approval.ApprovalComments.Text;
 					}
-					else if (approval.Status == ApprovalStatus.Refused)
+					else if (approval.Status == ApprovalStatus.Rejected)
 					{
-						sStatus = "<font color=red>" + ApprovalStatus.Refused + "</font>";
+						sStatus = "<font color=red>" + ApprovalStatus.Rejected + "</font>";
 						sEmpID = approval.ApprovalBy.Name;
 						dtAppReject = approval.ApprovalDateTime;
 						sAppRejComm = approval.ApprovalComments.Text;

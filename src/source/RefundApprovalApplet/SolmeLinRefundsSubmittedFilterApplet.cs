@@ -1,24 +1,10 @@
 using System.Collections.Generic;
 using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.Core.Classes;
-using Welririx.Core.Interfaces;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Controls.Navigators;
 using Welririx.UI.Web.Events;
-using Welririx.UI.Web.Utilities;
-using Welririx.UI.Web.Utilities.Menu;
-using Welririx.UI.Web.Forms;
-using Welririx.UI.Web.Business;
-using Welririx.Web.Services.ClientProxies.Hsgws;
-using Welririx.UI.Web.Services.ApplicationServer;
-using Welririx.UI.Web.Services.ApplicationServer.Request;
-using Welririx.UI.Web.Services.ApplicationServer.Response;
 using System.Web.UI.WebControls;
-using Welririx.UI.Web.Navigation;
-using Welririx.UI.Web.Services.Data;
-using Welririx.UI.Web.Styles.Themes;
 
 namespace Welririx.Billing
 {

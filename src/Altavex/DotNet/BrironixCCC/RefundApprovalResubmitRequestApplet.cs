@@ -5,7 +5,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Configuration;
-using Welririx.UI.Web.Applet;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web;
 namespace Welririx.Billing
