@@ -371,7 +371,7 @@ namespace Welririx.Billing
 
                 bool p_bDisableButton = false;
                 string p_sComment = NullDefault.StringDefault;
-                if (refundApproval.Status == ApprovalStatus.Approve)
+                if (refundApproval.Refund.Status == ApprovalStatus.Approve)
                 {
                     p_bDisableButton = true;
                     p_sComment = refundApproval.ApprovalComments.Text;

@@ -151,7 +151,7 @@ namespace Welririx.Billing
 					{
 						GridState gsPendingRefundsGrid = enControlValues.Value as GridState;
 						string sColumnName = gsPendingRefundsGrid.PrimaryColumn;
-						if (sColumnName.Equals("gcPendingRefundApprovalKey"))
+						if (sColumnName.Equals("gcPendingRefundApprovalKeySubPendList"))
 						{
 							DataTable l_dRefunds = null;
 							l_rResult += this.LoadPendingAccountRefunds(out l_dRefunds);
@@ -407,16 +407,17 @@ namespace Welririx.Billing
 
 			try
 			{ 
-				p_dPendingRefunds.Columns.Add(new DataColumn("gcPendingRefundApprovalKey", typeof(string)));
-				p_dPendingRefunds.Columns.Add(new DataColumn("gcAccountKey", typeof(int)));
-				p_dPendingRefunds.Columns.Add(new DataColumn("gcRefundKeyReviewedList", typeof(int)));
-				p_dPendingRefunds.Columns.Add(new DataColumn("gcAccountNumberReviewedList", typeof(string)));
-				p_dPendingRefunds.Columns.Add(new DataColumn("gcPriorityReviewedList", typeof(string)));
-				p_dPendingRefunds.Columns.Add(new DataColumn("gcTransactionAmountReviewedList", typeof(decimal)));
-				p_dPendingRefunds.Columns.Add(new DataColumn("gcRefundReasonReviewedList", typeof(string)));
-				p_dPendingRefunds.Columns.Add(new DataColumn("gcBillingCycleReviewedList", typeof(string)));
-				p_dPendingRefunds.Columns.Add(new DataColumn("gcSubmissionDateReviewedList", typeof(DateTime)));
-				p_dPendingRefunds.Columns.Add(new DataColumn("gcSubmissionCommentsReviewedList", typeof(string)));
+				p_dPendingRefunds.Columns.Add(new DataColumn("gcPendingRefundApprovalKeySubPendList", typeof(string)));
+				p_dPendingRefunds.Columns.Add(new DataColumn("gcAccountKeySubPendList", typeof(int)));
+				p_dPendingRefunds.Columns.Add(new DataColumn("gcRefundKeySubPendList", typeof(int)));
+				p_dPendingRefunds.Columns.Add(new DataColumn("gcAccountNumberSubPendList", typeof(string)));
+				p_dPendingRefunds.Columns.Add(new DataColumn("gcPrioritySubPendList", typeof(string)));
+				p_dPendingRefunds.Columns.Add(new DataColumn("gcTransactionAmountSubPendList", typeof(decimal)));
+				p_dPendingRefunds.Columns.Add(new DataColumn("gcRefundReasonSubPendList", typeof(string)));
+				p_dPendingRefunds.Columns.Add(new DataColumn("gcBillingCycleSubPendList", typeof(string)));
+				p_dPendingRefunds.Columns.Add(new DataColumn("gcSubmissionDateSubPendList", typeof(DateTime)));
+				p_dPendingRefunds.Columns.Add(new DataColumn("gcSubmissionCommentsSubPendList", typeof(string)));
+				p_dPendingRefunds.Columns.Add(new DataColumn("gcRefundTypeSubPendList", typeof(string)));
 			}
 			catch
 			{
@@ -445,7 +446,7 @@ namespace Welririx.Billing
                 foreach (IRefundApproval approvals in l_rfcPendingRefunds)
                 {
 					p_dPendingRefunds.Rows.Add(
-						approvals.Refund.RefundKey,
+						approvals.RefundDetailApprovalKey,
 						approvals.Refund.Account.AccountKey,
 						approvals.Refund.RefundKey,
 						approvals.Refund.Account.Number,
@@ -454,7 +455,8 @@ namespace Welririx.Billing
 						approvals.Refund.Reason.Code,
 						approvals.Refund.Account.BillingCycle.Code,
 						approvals.SubmissionDateTime,
-						approvals.SubmissionComments.Text
+						approvals.SubmissionComments.Text,
+						approvals.Refund.RefundLineItemSetup.Code
 						);
                 }
             }

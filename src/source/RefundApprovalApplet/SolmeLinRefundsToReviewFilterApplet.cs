@@ -10,7 +10,7 @@ namespace Welririx.Billing
 {
     public class SolmeLinRefundsToReviewFilterApplet : SolmeLinRefundsFilterBaseApplet
     {
-        public static string RefundsToReviewPreferenceView = "RefundsSubmittedPreferenceView";
+        public static string RefundsToReviewPreferenceView = "RefundsToReviewPreferenceView";
         public static string RefundType = "MyWelririxRefundToReviewRefundType";
         public static string Priority = "MyWelririxRefundToReviewPriority";
         public static string BillingCycle = "MyWelririxRefundToReviewBillingCycle";
