@@ -244,7 +244,7 @@ namespace Welririx.UI.Web.Controls
         public bool SortAscending { get; set; }
 
         // The rows, as the host posts them back once the grid is shown.
-        public GridState State { get; private set; }
+        internal GridState State { get; private set; }
 
         public Result AddData(DataTable p_data)
         {

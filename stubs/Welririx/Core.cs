@@ -100,7 +100,7 @@ namespace Welririx.Core
 
     public static class ServerApplication
     {
-        public static IAccessUser CurrentUser { get; set; }
+        public static IAccessUser CurrentUser { get; internal set; }
 
         public static LocalStrings Strings { get; } = new LocalStrings(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LocalStrings.txt"));
 
@@ -325,6 +325,6 @@ namespace Welririx.Core.Data.Paging
 
     public class PagerEventArgs : EventArgs
     {
-        public DataTable Pager { get; set; }
+        public DataTable Pager { get; }
     }
 }
