@@ -43,8 +43,8 @@ namespace RefundApprovalHost
             string sLine;
             while ((sLine = Console.ReadLine()) != null)
             {
-                string[] words = sLine.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 0 || words[0].StartsWith("#"))
+                string[] words = sLine.Split('#')[0].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0)
                 {
                     continue;
                 }
