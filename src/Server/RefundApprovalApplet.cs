@@ -728,8 +728,9 @@ namespace Welririx.Billing
         {
                     refundApproval = ServerApplication.NewComponent<IRefundApproval>();
                     refundApproval.RefundDetailApprovalKey = key;
-                    result += refundApproval.LoadByKey();
-                    if (result.IsSuccess && !result.IsNoDataFound)
+                    Result loadResult = refundApproval.LoadByKey();
+                    result += loadResult;
+                    if (loadResult.IsSuccess && !loadResult.IsNoDataFound)
                     {                        
                             refundApproval.Refund.Priority.Code = priorityCode;                            
                             result += refundApproval.Refund.Update();                        

@@ -159,9 +159,14 @@ namespace Welririx.Billing.Tests
                 host.Call("OnClickSetPriority");
                 Assert.Equal("message box: Select at least one refund to set its priority.", host.Log.Last());
 
-                host.Select("1");
+                // The first selected approval is cancelled meanwhile: the refund after it still gets the priority.
+                string sGone = sList == TO_REVIEW ? "2" : "3";
+                host.Select(sGone, "1");
                 host.Call("OnClickSetPriority");
                 Assert.Contains("open RefundPriority.aspx (modal window 550x350 \"Approval Priority\")", host.Log);
+                RefundApproval elsewhere = new RefundApproval(host.User) { RefundDetailApprovalKey = int.Parse(sGone) };
+                elsewhere.LoadByKey();
+                elsewhere.CancelPendingRefund();
                 string sPriority = sList == TO_REVIEW ? "LOW" : "HIGH";
                 host.Post("ebPriority", sPriority);
                 Assert.True(host.Call("OnClickSavePriority").IsSuccess);

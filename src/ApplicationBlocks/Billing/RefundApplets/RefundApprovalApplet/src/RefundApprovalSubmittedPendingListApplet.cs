@@ -379,8 +379,9 @@ namespace Welririx.Billing
 				{
 					refundApproval = ServerApplication.NewComponent<IRefundApproval>();
 					refundApproval.RefundDetailApprovalKey = key;
-					result += refundApproval.LoadByKey();
-					if (result.IsSuccess && !result.IsNoDataFound)
+					Result loadResult = refundApproval.LoadByKey();
+					result += loadResult;
+					if (loadResult.IsSuccess && !loadResult.IsNoDataFound)
 					{
 						refundApproval.Refund.Priority.Code = priority;
 						result += refundApproval.Refund.Update();
