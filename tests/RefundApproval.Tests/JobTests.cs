@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using NSXRefundApproval.Server.Business.RefundApproval;
 using Welririx.Core;
@@ -285,6 +286,12 @@ namespace Welririx.Billing.Tests
             Result result = host.SavePreferences();
             Assert.Equal("The 'From' amount must be smaller than the 'To' amount.", result.Messages.Single().Text);
             Assert.Null(host.User.Preferences.Get(SolmeLinRefundsReviewedFilterApplet.ApprovalAmtFrom));
+            host.Close();
+
+            // Settings not saved yet on the dashboard hold the view but no amounts.
+            host.Start("Welririx.Billing.SolmeLinRefundsReviewedFilterApplet", new MyWelririxItemUserConfig { Title = "Reviewed", RefreshRate = 5 },
+                new Dictionary<string, object> { { SolmeLinRefundsReviewedFilterApplet.RefundsReviewedPreferenceView, "compact" } });
+            Assert.True(host.SavePreferences().IsSuccess);
         }
     }
 }

@@ -44,8 +44,8 @@ namespace Welririx.Billing
 
             if (_tempPreferences != null && _tempPreferences.Count > 0)
             {
-                dFromAmount = Converter.ConvertToDecimal(_tempPreferences[ApprovalAmtFrom]);
-                dToAmount = Converter.ConvertToDecimal(_tempPreferences[ApprovalAmtTo]);
+                dFromAmount = Converter.ConvertToDecimal(_tempPreferences.ContainsKey(ApprovalAmtFrom) ? _tempPreferences[ApprovalAmtFrom] : null);
+                dToAmount = Converter.ConvertToDecimal(_tempPreferences.ContainsKey(ApprovalAmtTo) ? _tempPreferences[ApprovalAmtTo] : null);
             }
             else
             {
