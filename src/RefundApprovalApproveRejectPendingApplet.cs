@@ -217,6 +217,11 @@ namespace Welririx.Billing
                     result += ApproveRejectAccountRefund(ApprovalStatus.Reject, p_sApprovalRejectionComments);
                 }
             }
+            else
+            {
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                    "Could not retrieve the state values in OnClickRejectToReviewPendingRefund().");
+            }
 
             if (result.IsSuccess)
             {

@@ -635,7 +635,7 @@ namespace Welririx.Billing
                                 {
 
                                 int refundKey = Converter.CastToInt(gridKey);
-                                    CallChildApplet("Welririx.Billing.RefundInfoviewerApplet", null, refundKey);
+                                    result += CallChildApplet("Welririx.Billing.RefundInfoviewerApplet", null, refundKey);
                                 }
                                 break;
                             }

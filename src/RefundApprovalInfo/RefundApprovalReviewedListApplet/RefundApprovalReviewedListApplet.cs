@@ -335,7 +335,7 @@ namespace Welririx.Billing
 
                                     int l_iRefundKey = Converter.CastToInt(l_oRefundKey);
 
-                                    this.CallChildApplet(
+                                    l_rResult += this.CallChildApplet(
                                     "Welririx.Billing.RefundInfoviewerApplet", null, new object[] { l_iRefundKey });
                                     break;
                                 }

@@ -282,7 +282,7 @@ namespace Welririx.Billing
 									break;
 								}
 								int iRefundKey = Converter.CastToInt(oRefundKey);
-								this.CallChildApplet("Welririx.Billing.RefundInfoviewerApplet", null, iRefundKey);
+								result += this.CallChildApplet("Welririx.Billing.RefundInfoviewerApplet", null, iRefundKey);
 								break;
 							}
 						}
@@ -540,7 +540,7 @@ namespace Welririx.Billing
 																refundApproval.Refund.RefundAmount,
 																refundApproval.Refund.Priority.Code ?? " ",
 																refundApproval.Refund.Reason.Code ?? " ",                                        
-																refundApproval.SubmissionDateTime.Date,
+																refundApproval.SubmissionDateTime,
 																refundApproval.SubmissionComments.Text,
 																refundApproval.Refund.RefundKey,
 																 refundApproval.Refund.Account.BillingCycle.Code ?? " ",
