@@ -534,8 +534,6 @@ namespace Welririx.Billing
 
             Result result = Result.Success;
 
-            object sControl = GetControlValueContaining(APPROVAL_REJECTION_COMMENTS);
-
             result += Page.AddCommand(new CmdSetControlValue(this.GetDecoratedName(APPROVAL_REJECTION_COMMENTS), p_sComments));
 
             return result;

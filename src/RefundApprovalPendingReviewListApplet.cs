@@ -11,7 +11,6 @@ using Welririx.Core.Data;
 using Welririx.Core.Data.Paging;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Prefs;
-using RefundApprovalNamespace = NSXRefundApproval.Server.Business.RefundApproval;
 using NSXRefundApproval.Server.Business.RefundApproval;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
@@ -269,17 +268,15 @@ namespace Welririx.Billing
 
         #region IToDoList implementation methods ...
 
-        public Result InitializeToDoListGrid(Grid pendingRefundToReviewListGrid, IAccessUser user, StringDictionary parameters)
+        public Result InitializeToDoListGrid(Grid pendingToReviewList, IAccessUser user, StringDictionary parameters)
         {
             Result result = Result.Success;
-
-            Grid pendingToReviewList = pendingRefundToReviewListGrid;
 
             IRefund refund = ServerApplication.NewComponent<IRefund>();
             if (!refund.IsAdvancedApprovalRequired)
             {
                 //Fallback to legacy behaviour
-                return InitializeToDoListGridLegacy(pendingRefundToReviewListGrid, user, parameters);
+                return InitializeToDoListGridLegacy(pendingToReviewList, user, parameters);
             }
 
             pendingToReviewList.ID = "grdReviewedRefunds";
@@ -431,14 +428,13 @@ namespace Welririx.Billing
             result += BindPendingReviewGrid(pendingToReviewList);
             return result;
         }
-        private Result InitializeToDoListGridLegacy(Grid pendingRefundToReviewListGrid, IAccessUser user, StringDictionary parameters)
+        private Result InitializeToDoListGridLegacy(Grid pendingToReviewList, IAccessUser user, StringDictionary parameters)
         {
             Result result = Result.Success;
 
             IRefundApprovalCollection pendingRefundApprovals = this.NewComponent<IRefundApprovalCollection>(user);
             if (pendingRefundApprovals != null)
             {
-                Grid pendingToReviewList = pendingRefundToReviewListGrid;
                 pendingToReviewList.ID = "grdReviewedRefunds";
 
                 //Remove all columns...

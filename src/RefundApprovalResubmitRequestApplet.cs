@@ -196,10 +196,9 @@ namespace Welririx.Billing
             p_iRefundApprovalKey = NullDefault.IntDefault;
             try
             {
-                string strKey = p_sRefundApprovalKey;
-                if (strKey != null)
+                if (p_sRefundApprovalKey != null)
                 {
-                    p_iRefundApprovalKey = Converter.CastToInt(strKey);
+                    p_iRefundApprovalKey = Converter.CastToInt(p_sRefundApprovalKey);
                 }
                 else
                 {
@@ -277,10 +276,10 @@ namespace Welririx.Billing
             if (objRefundApproval != null)
             {
                 result += this.Page.AddCommand(new CmdSetControlValue(m_ACCOUNTEditBox, objRefundApproval.Refund.Account.Number));
-                result += this.Page.AddCommand(new CmdSetControlValue(m_REFUNDREASONCODEEditBox, ((IRefund)objRefundApproval.Refund).Reason.Code));
+                result += this.Page.AddCommand(new CmdSetControlValue(m_REFUNDREASONCODEEditBox, objRefundApproval.Refund.Reason.Code));
                 result += this.Page.AddCommand(new CmdSetControlValue(m_AMOUNTEditBox, objRefundApproval.Refund.RefundAmount.ToString("C")));
                 result += this.Page.AddCommand(new CmdSetControlValue(m_REJECTEDBYEditBox, objRefundApproval.ApprovalBy.Name));
-                result += this.Page.AddCommand(new CmdSetControlValue(m_REFUNDREASONDESCRIPTIONEditBox, ((IRefund)objRefundApproval.Refund).Reason.Description));
+                result += this.Page.AddCommand(new CmdSetControlValue(m_REFUNDREASONDESCRIPTIONEditBox, objRefundApproval.Refund.Reason.Description));
                 bool bIsResubmitButtonDisabled = true;
                 string sResubmitComments = NullDefault.StringDefault;
                 result += this.SwapView(m_UCCApproveRejectComments, this.PagePath + m_APPROVEREJECTCOMMENTSControl);

@@ -166,14 +166,13 @@ namespace Welririx.Billing
 			return l_rResult;
 		}
 
-		public Result InitializeToDoListGrid(Grid p_ReviewedRefundsgrid, IAccessUser p_user, System.Collections.Specialized.StringDictionary p_parameters)
+		public Result InitializeToDoListGrid(Grid p_gReviewedRefundsGrid, IAccessUser p_user, System.Collections.Specialized.StringDictionary p_parameters)
 		{
 			Result l_rResult = Result.Success;
 
-			Welririx.UI.Web.Controls.Grid l_gReviewedRefundsGrid = p_ReviewedRefundsgrid;
-			l_gReviewedRefundsGrid.ID = "grdReviewedRefunds";
-			l_gReviewedRefundsGrid.Columns.Clear();
-			l_gReviewedRefundsGrid.MultiSelect = true;
+			p_gReviewedRefundsGrid.ID = "grdReviewedRefunds";
+			p_gReviewedRefundsGrid.Columns.Clear();
+			p_gReviewedRefundsGrid.MultiSelect = true;
 
 			GridColumn l_gcColumn;
 
@@ -182,15 +181,15 @@ namespace Welririx.Billing
 			l_gcColumn.DataType = DataType.String;
 			l_gcColumn.HideAlways = true;
 			l_gcColumn.ToolTip = l_stringResult;
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
-			l_gReviewedRefundsGrid.KeyColumn = "gcReviewedRefundApprovalKey";
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.KeyColumn = "gcReviewedRefundApprovalKey";
 
 			l_stringResult = base.LoadLocalString("gcAccountKey");
 			l_gcColumn = new GridColumn("gcAccountKey", l_stringResult);
 			l_gcColumn.DataType = DataType.Integer;
 			l_gcColumn.HideAlways = true;
 			l_gcColumn.ToolTip = l_stringResult;
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
 
 			l_stringResult = base.LoadLocalString("gcAccountNumber");
 			l_gcColumn = new GridColumn("gcAccountNumberReviewedList", l_stringResult);
@@ -200,14 +199,14 @@ namespace Welririx.Billing
 			l_gcColumn.ZoomAccessID = 36321;
 			l_gcColumn.ZoomColumn = "gcAccountKey";
 			l_gcColumn.Zoom = "Welririx.Billing.AccountInformationViewerApplet";
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
 
 			l_stringResult = base.LoadLocalString("gcRefundKey");
 			l_gcColumn = new GridColumn("gcRefundKeyReviewedList", l_stringResult);
 			l_gcColumn.DataType = DataType.Decimal;
 			l_gcColumn.HideAlways = true;
 			l_gcColumn.ToolTip = l_stringResult;
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
 
 			l_stringResult = base.LoadLocalString("gcTransactionAmount");
 			l_gcColumn = new GridColumn("gcTransactionAmountReviewedList", l_stringResult);
@@ -220,7 +219,7 @@ namespace Welririx.Billing
 			l_gcColumn.ZoomColumn = "gcRefundKeyReviewedList";
 			l_gcColumn.Zoom = "Welririx.Billing.RefundInfoviewerApplet";
 			l_gcColumn.ZoomRule = "OnToDoListOpenInfoviewers";
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
 
 			l_stringResult = base.LoadLocalString("gcPriority");
 			l_gcColumn = new GridColumn("gcPriorityReviewedList", l_stringResult);
@@ -229,7 +228,7 @@ namespace Welririx.Billing
 			l_gcColumn.ToolTip = l_stringResult;
 			l_gcColumn.Bind = "RefundApproval.Refund.Priority";
 			l_gcColumn.SortProviderAs = "gcPriorityReviewedList";
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
 
 			l_stringResult = base.LoadLocalString("gcRefundReason");
 			l_gcColumn = new GridColumn("gcRefundReasonReviewedList", l_stringResult);
@@ -237,7 +236,7 @@ namespace Welririx.Billing
 			l_gcColumn.Width = new Unit(80, UnitType.Pixel);
 			l_gcColumn.ToolTip = l_stringResult;
 			l_gcColumn.SortProviderAs = "gcRefundReasonReviewedList";
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
 
 			l_stringResult = base.LoadLocalString("gcStatus");
 			l_gcColumn = new GridColumn("gcStatus", l_stringResult);
@@ -246,7 +245,7 @@ namespace Welririx.Billing
 			l_gcColumn.ToolTip = l_stringResult;
 			l_gcColumn.ShowAsHTML = true;
 			l_gcColumn.SortProviderAs = "gcStatus";
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
 
 			l_stringResult = base.LoadLocalString("gcEmpID");
 			l_gcColumn = new GridColumn("gcEmpID", l_stringResult);
@@ -254,7 +253,7 @@ namespace Welririx.Billing
 			l_gcColumn.Width = new Unit(85, UnitType.Pixel);
 			l_gcColumn.ToolTip = l_stringResult;
 			l_gcColumn.SortProviderAs = "gcEmpID";
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
 
 			l_stringResult = base.LoadLocalString("gcAppReject");
 			l_gcColumn = new GridColumn("gcAppReject", l_stringResult);
@@ -263,7 +262,7 @@ namespace Welririx.Billing
 			l_gcColumn.Width = new Unit(95, UnitType.Pixel);
 			l_gcColumn.ToolTip = l_stringResult;
 			l_gcColumn.SortProviderAs = "gcAppReject";
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
 
 			l_stringResult = base.LoadLocalString("gcAppRejComments");
 			l_gcColumn = new GridColumn("gcAppRejComments", l_stringResult);
@@ -272,7 +271,7 @@ namespace Welririx.Billing
 			l_gcColumn.UseHTMLEditor = true;
 			l_gcColumn.ToolTip = l_stringResult;
 			l_gcColumn.SortMethod = GridColumnSortMethod.None;
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
 
 			l_stringResult = base.LoadLocalString("gcSubmissionDate");
 			l_gcColumn = new GridColumn("gcSubmissionDateReviewedList", l_stringResult);
@@ -281,9 +280,9 @@ namespace Welririx.Billing
 			l_gcColumn.Width = new Unit(100, UnitType.Pixel);
 			l_gcColumn.ToolTip = l_stringResult;
 			l_gcColumn.SortProviderAs = "gcSubmissionDate";
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
-			l_gReviewedRefundsGrid.SortColumn = "gcSubmissionDateReviewedList";
-			l_gReviewedRefundsGrid.SortAscending = false;
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.SortColumn = "gcSubmissionDateReviewedList";
+			p_gReviewedRefundsGrid.SortAscending = false;
 
 			l_stringResult = base.LoadLocalString("gcSubmissionComments");
 			l_gcColumn = new GridColumn("gcSubmissionCommentsReviewedList", l_stringResult);
@@ -292,7 +291,7 @@ namespace Welririx.Billing
 			l_gcColumn.UseHTMLEditor = true;
 			l_gcColumn.ToolTip = l_stringResult;
 			l_gcColumn.SortMethod = GridColumnSortMethod.None;
-			l_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
+			p_gReviewedRefundsGrid.Columns.Add(l_gcColumn);
 
 			
 			DataTable l_dRefundsDataTable = null;
@@ -301,8 +300,8 @@ namespace Welririx.Billing
             if (l_rResult.IsSuccess && l_dRefundsDataTable != null)
             {
                 //Save the gridID as the state as it will be used in the ReloadToDoListGrid later.
-                this.SaveStateValue(m_svREVIEWEDREFUNDLISTGridID, l_gReviewedRefundsGrid.ID);
-                l_rResult += l_gReviewedRefundsGrid.AddData(l_dRefundsDataTable);
+                this.SaveStateValue(m_svREVIEWEDREFUNDLISTGridID, p_gReviewedRefundsGrid.ID);
+                l_rResult += p_gReviewedRefundsGrid.AddData(l_dRefundsDataTable);
             }
             
 
@@ -536,7 +535,6 @@ namespace Welririx.Billing
             {
                 foreach (IRefundApproval approval in l_rfcReviewedRefunds)
                 {
-					Result l_rResultRow = Result.Success;
 					string sStatus = NullDefault.StringDefault;
 					string sEmpID = NullDefault.StringDefault;
 					DateTime dtAppReject = NullDefault.DateTimeDefault;
@@ -557,7 +555,6 @@ namespace Welririx.Billing
 						sAppRejComm = approval.ApprovalComments.Text;
 					}
 
-					if(l_rResultRow.IsSuccess)
 					p_dReviewedRefunds.Rows.Add(
 						approval.RefundDetailApprovalKey,
 						approval.Refund.Account.AccountKey,
@@ -573,8 +570,6 @@ namespace Welririx.Billing
 						approval.SubmissionComments.Text,
 						approval.Refund.RefundKey
 						);
-
-					l_rResult += l_rResultRow;
                 }
             }
 

@@ -91,8 +91,7 @@ namespace Welririx.Billing
 		public Result OnClickCancelPendingRefund(string p_sPendingRefundsGridId)
 		{
 			Result result = Result.Success;
-			object oRefundGrid = new object();
-			oRefundGrid = base.GetControlValueContaining(p_sPendingRefundsGridId);
+			object oRefundGrid = base.GetControlValueContaining(p_sPendingRefundsGridId);
 			if (oRefundGrid != null)
 			{
 				GridState gsRefundGrid = (GridState)oRefundGrid;
