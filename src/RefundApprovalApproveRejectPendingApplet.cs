@@ -38,7 +38,7 @@ namespace Welririx.Billing
         {
             get
             {
-                return base.PagePath + "/RefundApprovalApproveRejectPendingPage.aspx";
+                return base.PagePath + "/" + APPROVE_REFUND_INFOVIEWER;
             }
         }
 

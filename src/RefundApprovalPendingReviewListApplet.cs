@@ -890,7 +890,7 @@ namespace Welririx.Billing
                 if (approvalKey != null)
                 {
                     result += ApproveRejectAccountRefund(Converter.CastToInt(approvalKey), status);
-                    if (result.Code == 8985998) //INVALID SELECTION TO APPROVE/REJECT                    
+                    if (result.Code == RefundApproval.INVALIDSelection) //INVALID SELECTION TO APPROVE/REJECT                    
                     {
                         _successCount--;
                         result = Result.Success;
