@@ -25,7 +25,7 @@ namespace Welririx.Billing
 
         #region Constants for local references...
 
-        private const string RESUBMISSION_CHILD_APPLET = "Welririx.Billing.RefundApprovalApproveRejectPendingApplet";
+        private const string APPROVE_REJECT_CHILD_APPLET = "Welririx.Billing.RefundApprovalApproveRejectPendingApplet";
 
         private const string m_RefundPriorityApplet = "Welririx.Billing.RefundPriorityApplet";
 
@@ -244,7 +244,7 @@ namespace Welririx.Billing
             if (result.IsSuccess && selectedKey != null)
             {
                 SaveStateValue(PENDINGREFUNDTOREVIEWLISTGRIDID, pendingRefundToReviewListGridId);
-                result += CallChildApplet(RESUBMISSION_CHILD_APPLET, OnApproveRejectPopupClose, Converter.CastToString(selectedKey), pendingRefundToReviewListGridId);
+                result += CallChildApplet(APPROVE_REJECT_CHILD_APPLET, OnApproveRejectPopupClose, Converter.CastToString(selectedKey), pendingRefundToReviewListGridId);
             }
 
             return result;

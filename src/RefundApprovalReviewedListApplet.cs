@@ -599,14 +599,14 @@ namespace Welririx.Billing
 			object l_oReviewedRefundsGrid = this.GetControlValueContaining(p_sReviewedRefundsGridID);
 			if (l_oReviewedRefundsGrid != null)
 			{
-				GridState l_gsPendingRefunds = (GridState)l_oReviewedRefundsGrid;
-				if (l_gsPendingRefunds != null)
+				GridState l_gsReviewedRefunds = (GridState)l_oReviewedRefundsGrid;
+				if (l_gsReviewedRefunds != null)
 				{
 					DataTable l_dRefundsDataTable = null;
 					l_rResult += this.LoadReviewedAccountRefunds(out l_dRefundsDataTable);
 					if (l_rResult.IsSuccess && l_dRefundsDataTable != null)
 					{
-						l_rResult += l_gsPendingRefunds.AddData(l_dRefundsDataTable);
+						l_rResult += l_gsReviewedRefunds.AddData(l_dRefundsDataTable);
 					}
 				}
 				else
@@ -617,12 +617,12 @@ namespace Welririx.Billing
 			return l_rResult;
 		}
 
-		private Result DoneRefunds(GridState p_gsPendingList)
+		private Result DoneRefunds(GridState p_gsReviewedList)
 		{
 			Result l_rResult = Result.Success;
 			object l_oSelectedKey;
 			string l_sSelectedKey;
-			foreach (GridState.GridRow l_grGridRow in p_gsPendingList.SelectedRows)
+			foreach (GridState.GridRow l_grGridRow in p_gsReviewedList.SelectedRows)
 			{
 				l_oSelectedKey = l_grGridRow.Cells["gcReviewedRefundApprovalKey"].Value;
 				if (l_oSelectedKey != null)

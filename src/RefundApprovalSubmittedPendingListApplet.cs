@@ -428,8 +428,8 @@ namespace Welririx.Billing
 				object cellValue = _grdRow.Cells["gcPendingRefundApprovalKeySubPendList"].Value;
 				if (cellValue != null)
 				{
-					string sRefundKey = Converter.CastToString(cellValue);
-					result += CancelRefund(Converter.CastToInt(sRefundKey));
+					string sRefundApprovalKey = Converter.CastToString(cellValue);
+					result += CancelRefund(Converter.CastToInt(sRefundApprovalKey));
 				}
 			}
 			return result;
@@ -521,9 +521,9 @@ namespace Welririx.Billing
 			if (refundApprovalCollectionComponent != null)
 			{
 				string sBillingCycle = CurrentUser.Preferences.Get(SolmeLinRefundsSubmittedFilterApplet.BillingCycle) as string;
-				string reasonCode = CurrentUser.Preferences.Get(SolmeLinRefundsSubmittedFilterApplet.RefundType) as string;
+				string refundTypeCode = CurrentUser.Preferences.Get(SolmeLinRefundsSubmittedFilterApplet.RefundType) as string;
 				string prioritycode = CurrentUser.Preferences.Get(SolmeLinRefundsSubmittedFilterApplet.Priority) as string;
-				result += refundApprovalCollectionComponent.LoadPendingRefunds(prioritycode, reasonCode, sBillingCycle);
+				result += refundApprovalCollectionComponent.LoadPendingRefunds(prioritycode, refundTypeCode, sBillingCycle);
 			}
 			else
 			{
