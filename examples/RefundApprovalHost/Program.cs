@@ -1,4 +1,4 @@
-// The start: a short example that does the Welririx host's part and no more. It reads one command
+// A short example that does the Welririx host's part and no more. It reads one command
 // a line from standard input, does what the host does for it and prints what the host would show.
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Welririx.Billing.Tests
 {
-    // One test a job of DESIGN.md, driving the applets through the stand-in host as the example does.
+    // One test for each job the applets do, driving them through the stand-in host as the example does.
     public class JobTests
     {
         private const string TO_REVIEW = "Welririx.Billing.RefundApprovalPendingReviewListApplet";
